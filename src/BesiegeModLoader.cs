@@ -64,7 +64,7 @@ public class BesiegeModLoader : Mod
 	/// </summary>
 	public override void OnLoad()
 	{
-		GameObject g = new GameObject();
+		GameObject g = temp = new GameObject();
 		g.AddComponent<Water2Mod>();
 		GameObject.DontDestroyOnLoad(g);
 	}
