@@ -23,6 +23,7 @@ public class Water2Mod : MonoBehaviour {
 			Debug.Log("Done!");
 			AssetBundle assetBundle = www.assetBundle;
 			water = (GameObject)Instantiate(assetBundle.Load("Water4Example (Advanced)"), new Vector3(0F, 10F, 0F), new Quaternion());
+			assetBundle.Unload(false);
 			water.transform.localScale = new Vector3(water.transform.localScale.x*5,water.transform.localScale.y,water.transform.localScale.z*5);
 			water.name = "Water";
 			// Triggers let parts pass through the surface; buoyancy comes from Floater, not

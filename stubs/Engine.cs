@@ -191,14 +191,18 @@ public class WaitForSeconds {
 
 public class WWW {
 	public string url;
+	internal static HashSet<string> loaded = new HashSet<string>();
 	public WWW(string url) { this.url = url; }
+	// A bundle's files load once; loading them again before Unload gives null.
 	public AssetBundle assetBundle {
-		get { return url.StartsWith("file:///") && File.Exists(url.Substring(8)) ? new AssetBundle() : null; }
+		get { return url.StartsWith("file:///") && File.Exists(url.Substring(8)) && loaded.Add(url) ? new AssetBundle { url = url } : null; }
 	}
 }
 
 // The bundle's art is not rebuilt: every asset loads as a placeholder object with a Collider.
 public class AssetBundle {
+	public string url;
+	public void Unload(bool all) { WWW.loaded.Remove(url); }
 	public Object Load(string name) {
 		GameObject asset = new GameObject(name);
 		asset.AddComponent<Collider>();

@@ -58,6 +58,10 @@ public class JobTests : IDisposable {
 		Frames(60);
 		Assert.Null(Find("Water"));
 
+		Level("static bgeL0 0 0 0", "camera cam 0 20 0");
+		Frames(60);
+		Assert.True(Find("Water"));
+
 		File.Delete(bundle);
 		Level("static bgeL0 0 0 0", "camera cam 0 20 0");
 		Frames(60);
