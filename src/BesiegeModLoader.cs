@@ -10,7 +10,7 @@ namespace Water2 {
 /// </summary>
 public class BesiegeModLoader : Mod
 {
-	public GameObject temp;
+	public GameObject host;
 	public override string Name 
 	{
 		get
@@ -64,14 +64,14 @@ public class BesiegeModLoader : Mod
 	/// </summary>
 	public override void OnLoad()
 	{
-		GameObject g = temp = new GameObject();
-		g.AddComponent<Water2Mod>();
-		GameObject.DontDestroyOnLoad(g);
+		host = new GameObject();
+		host.AddComponent<Water2Mod>();
+		GameObject.DontDestroyOnLoad(host);
 	}
 
 	public override void OnUnload()
 	{
-		GameObject.Destroy(temp);
+		GameObject.Destroy(host);
 	}
 }
 }

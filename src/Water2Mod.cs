@@ -57,11 +57,11 @@ public class Water2Mod : MonoBehaviour {
 		
 		if(water != null){
 			// Runs every frame, so newly spawned rigidbodies gain a Floater on the next frame.
-			Rigidbody[] arr = FindObjectsOfType<Rigidbody>();
-			for(int i = 0; i < arr.Length; i++){
-				Rigidbody go = arr[i];
-				if(!go.GetComponent<Floater>()){
-					go.gameObject.AddComponent<Floater>();
+			Rigidbody[] bodies = FindObjectsOfType<Rigidbody>();
+			for(int i = 0; i < bodies.Length; i++){
+				Rigidbody body = bodies[i];
+				if(!body.GetComponent<Floater>()){
+					body.gameObject.AddComponent<Floater>();
 				}
 			}
 		}
