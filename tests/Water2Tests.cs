@@ -6,12 +6,12 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 // Each test loads the mod as the loader does and a level through the stand-in engine.
-public class JobTests : IDisposable {
+public class Water2Tests : IDisposable {
 	BesiegeModLoader mod = new BesiegeModLoader();
 	StringWriter log = new StringWriter();
 	string bundle;
 
-	public JobTests() {
+	public Water2Tests() {
 		Console.SetOut(log);
 		Application.dataPath = Directory.CreateTempSubdirectory().FullName;
 		bundle = Application.dataPath + "/Mods/Resources/Water.unity3d.dll";
